@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Managers;
+using static Managers;
 
 /// <summary>
 /// Slides the child named "Mesh" up to open and back to 0 to close, with matching sounds.

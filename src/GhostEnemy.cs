@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Managers;
+using static Managers;
 
 public class GhostEnemy : EnemyAI 
 {

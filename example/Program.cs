@@ -1,0 +1,89 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+/// <summary>
+/// The host: does what the Unity player does. It builds the scenes, starts in MainMenu, runs the
+/// frames and feeds them the commands typed on standard input, one a line; after each "frames N"
+/// it prints a status line.
+/// </summary>
+public static class Program
+{
+    public static void Main()
+    {
+        Scenes.Register();
+        Engine.LoadScene( "MainMenu" );
+
+        string line;
+        while( ( line = Console.ReadLine() ) != null )
+        {
+            string[] words = line.Split( ' ', StringSplitOptions.RemoveEmptyEntries );
+            if( words.Length == 0 )
+            {
+                continue;
+            }
+            switch( words[0] )
+            {
+                case "play": PressMenuButton( "PlayButtonReleased" ); break;
+                case "ellera": PressMenuButton( "ELLERAButtonReleased" ); break;
+                // Axis names hold a space, as in "Mouse X".
+                case "axis": Engine.SetAxis( string.Join( " ", words, 1, words.Length - 2 ), float.Parse( words[words.Length - 1], CultureInfo.InvariantCulture ) ); break;
+                case "mouse": Engine.SetMouseButton( 0, words[1] == "1" ); break;
+                case "key": Engine.PressKey( (KeyCode)Enum.Parse( typeof( KeyCode ), words[1] ) ); break;
+                case "focus": Engine.SetFocus( bool.Parse( words[1] ) ); break;
+                case "frames": Engine.RunFrames( int.Parse( words[1] ) ); Console.WriteLine( Status() ); break;
+                default: Console.WriteLine( "unknown command: " + line ); break;
+            }
+        }
+    }
+
+    // As the menu's buttons do: a message to MainMenuController.
+    private static void PressMenuButton( string message )
+    {
+        GameObject menu = GameObject.Find( "MainMenuController" );
+        if( menu == null )
+        {
+            Console.WriteLine( "no main menu here" );
+            return;
+        }
+        menu.SendMessage( message, null, SendMessageOptions.DontRequireReceiver );
+    }
+
+    public static string Status()
+    {
+        string status = "scene " + Application.loadedLevelName + " | room " + CrossSceneValues.roomLoaded;
+        GameObject hud = GameObject.Find( "HUD" );
+        if( hud != null )
+        {
+            Transform labels = hud.transform.Find( "HudLabels" );
+            status += " | time " + Text( labels, "TimeText" ) + " " + Text( labels, "TimeMillisecondsText" ) + " | health " + Text( labels, "HealthText" );
+            if( labels.Find( "BestTimeText" ).GetComponent<MeshRenderer>().enabled )
+            {
+                status += " | best " + Text( labels, "BestTimeText" ) + " " + Text( labels, "BestTimeMillisecondsText" );
+            }
+        }
+        status += " | paused " + CrossSceneValues.gamePaused;
+        GameObject hero = GameObject.Find( "Hero" );
+        if( hero != null )
+        {
+            status += " | hero " + hero.transform.position;
+        }
+        status += " | enemies " + GameObject.FindGameObjectsWithTag( "Enemy" ).Length;
+        foreach( HUDGameOverController gameOver in UnityEngine.Object.FindObjectsOfType( typeof( HUDGameOverController ) ) )
+        {
+            Transform screen = gameOver.transform;
+            status += " | game over " + Text( screen, "TimeText" ) + " " + Text( screen, "TimeMillisecondsText" );
+            if( screen.Find( "NewBestTimeTitle" ).GetComponent<MeshRenderer>().enabled )
+            {
+                status += " " + Text( screen, "NewBestTimeTitle" );
+            }
+            status += ", " + Text( screen, "CongratulationsDescription" );
+        }
+        return status;
+    }
+
+    private static string Text( Transform parent, string child )
+    {
+        return parent.Find( child ).GetComponent<tk2dTextMesh>().text;
+    }
+}

@@ -1,0 +1,4 @@
+public enum eGunType
+{
+	ASSAULT_RIFLE
+}
