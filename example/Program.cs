@@ -5,12 +5,15 @@ using UnityEngine;
 /// <summary>
 /// The host: does what the Unity player does. It builds the scenes, starts in MainMenu, runs the
 /// frames and feeds them the commands typed on standard input, one a line; after each "frames N"
-/// it prints a status line.
+/// it prints a status line. The arguments "debug" and "godmode" set TestDefs.kIsDebugMode and
+/// TestDefs.kGodMode.
 /// </summary>
 public static class Program
 {
-    public static void Main()
+    public static void Main( string[] args )
     {
+        TestDefs.kIsDebugMode = Array.IndexOf( args, "debug" ) >= 0;
+        TestDefs.kGodMode = Array.IndexOf( args, "godmode" ) >= 0;
         Scenes.Register();
         Engine.LoadScene( "MainMenu" );
 
@@ -66,9 +69,18 @@ public static class Program
         GameObject hero = GameObject.Find( "Hero" );
         if( hero != null )
         {
-            status += " | hero " + hero.transform.position;
+            status += " | hero " + hero.transform.position + " looking " + Camera.main.transform.rotation.eulerAngles;
         }
-        status += " | enemies " + GameObject.FindGameObjectsWithTag( "Enemy" ).Length;
+        GameObject[] enemies = GameObject.FindGameObjectsWithTag( "Enemy" );
+        status += " | enemies " + enemies.Length;
+        foreach( GameObject enemy in enemies )
+        {
+            status += " " + enemy.name + enemy.transform.position;
+        }
+        if( GameObject.Find( "Debug" ) != null )
+        {
+            status += " | Debug object";
+        }
         foreach( HUDGameOverController gameOver in UnityEngine.Object.FindObjectsOfType( typeof( HUDGameOverController ) ) )
         {
             Transform screen = gameOver.transform;
