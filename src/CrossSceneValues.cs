@@ -25,9 +25,10 @@ public class CrossSceneValues
 	public static void ResetAllValues()
 	{
 		gameTimer = 0;	
-		// Resets to room 1, not the field's initial 0; the pause and start flags are left
-		// untouched.
+		// Resets to room 1, not the field's initial 0; the pause flag is left untouched. The
+		// start flag is cleared, so the last room's controller adds no time before the load.
 		roomLoaded = 1;
 		gameComplete = false;
+		gameStarted = false;
 	}
 }

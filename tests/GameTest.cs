@@ -27,6 +27,37 @@ public abstract class GameTest
 
     protected static GameObject Hero { get { return GameObject.Find( "Hero" ); } }
 
+    protected static float RoomZ { get { return ( CrossSceneValues.roomLoaded - 1 ) * Scenes.kRoomLength; } }
+
+    protected static Transform Find( string path )
+    {
+        string[] names = path.Split( '/' );
+        Transform found = GameObject.Find( names[0] ).transform;
+        for( int i = 1; i < names.Length; i++ )
+        {
+            found = found.Find( names[i] );
+        }
+        return found;
+    }
+
+    protected static string Text( string path )
+    {
+        return Find( path ).GetComponent<tk2dTextMesh>().text;
+    }
+
+    // Whether a sound plays that was started no more than a second ago.
+    protected static bool Playing( string clip )
+    {
+        foreach( AudioSource source in Object.FindObjectsOfType( typeof( AudioSource ) ) )
+        {
+            if( source.isPlaying && source.clip == Resources.Load( clip ) )
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     protected static void Frames( int count )
     {
         Engine.RunFrames( count );
@@ -45,29 +76,33 @@ public abstract class GameTest
         Frames( 2 );
     }
 
-    // Walks forward until the hero is past z, or the frames run out.
+    // Walks forward until the hero is past z or another hero takes his place, or the frames run
+    // out.
     protected static void WalkTo( float z, int maxFrames = 500 )
     {
+        GameObject hero = Hero;
         Engine.SetAxis( "Vertical", 1f );
-        for( int i = 0; i < maxFrames && Hero.transform.position.z < z; i++ )
+        for( int i = 0; i < maxFrames && Hero == hero && hero.transform.position.z < z; i++ )
         {
             Frames( 1 );
         }
         Engine.SetAxis( "Vertical", 0f );
     }
 
-    // Hits every block, as shots do, until no enemy and no block of one is left.
-    protected static void ShootEveryBlock()
+    // Hits every block of the room's enemies, as shots do, until no enemy is left and all but
+    // spare dropped blocks are exploded.
+    protected static void ShootBlocks( int spare = 0 )
     {
         for( int i = 0; i < 100; i++ )
         {
+            int left = spare;
             bool any = GameObject.FindGameObjectsWithTag( "Enemy" ).Length > 0;
             foreach( DestructivePart part in Object.FindObjectsOfType( typeof( DestructivePart ) ) )
             {
-                if( part.tag != "Princess" )
+                if( part.tag != "Princess" && ( part.state != DestructivePart.eState.DROPPED || left-- <= 0 ) )
                 {
                     any = true;
-                    part.gameObject.SendMessage( "ApplyDamage", new ApplyDamageArgs(), SendMessageOptions.DontRequireReceiver );
+                    Hit( part.gameObject, 1f );
                 }
             }
             if( !any )
@@ -78,14 +113,22 @@ public abstract class GameTest
         }
     }
 
+    // As a shot or a close attack does.
+    protected static void Hit( GameObject target, float damagePoints )
+    {
+        ApplyDamageArgs args = new ApplyDamageArgs();
+        args.damagePoints = damagePoints;
+        target.SendMessage( "ApplyDamage", args, SendMessageOptions.DontRequireReceiver );
+    }
+
     // Walks through the room's play collider, clears the room and walks on into the switch
     // collider in the down corridor, which loads the next room.
     protected static void ClearRoomAndWalkOn()
     {
-        float roomZ = ( CrossSceneValues.roomLoaded - 1 ) * Scenes.kRoomLength;
+        float roomZ = RoomZ;
         WalkTo( roomZ + 5f );
         Frames( 30 );
-        ShootEveryBlock();
+        ShootBlocks( 2 );
         WalkTo( roomZ + 25f );
         Frames( 2 );
     }
