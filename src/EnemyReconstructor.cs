@@ -153,8 +153,7 @@ public class EnemyReconstructor : MonoBehaviour
 
 		foreach (DestructivePart part in _droppedParts)
 		{
-			// Vector2 takes only x and y, so z is ignored in this distance check.
-			if (Vector2.Distance(part.transform.position, gameObject.transform.position) < checkRadius)
+			if (Vector3.Distance(part.transform.position, gameObject.transform.position) < checkRadius)
 			{
 				_closeParts.Add(part);
 			}

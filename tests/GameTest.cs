@@ -114,11 +114,39 @@ public abstract class GameTest
     }
 
     // As a shot or a close attack does.
-    protected static void Hit( GameObject target, float damagePoints )
+    protected static void Hit( GameObject target, float damagePoints, float worldHitAngleRad = 0f )
     {
         ApplyDamageArgs args = new ApplyDamageArgs();
         args.damagePoints = damagePoints;
+        args.worldHitAngleRad = worldHitAngleRad;
         target.SendMessage( "ApplyDamage", args, SendMessageOptions.DontRequireReceiver );
+    }
+
+    // Walks into room 1 until its enemy has spawned.
+    protected static void EnterRoom1()
+    {
+        PlayRoom1();
+        WalkTo( 4f );
+        Frames( 20 );
+    }
+
+    // Turns the hero and pitches his camera toward a point in one frame, as the mouse does.
+    protected static void Aim( Vector3 target )
+    {
+        Transform camera = Camera.main.transform;
+        Vector3 to = target - camera.position, look = camera.rotation.eulerAngles;
+        float yaw = Mathf.Atan2( to.x, to.z ) * Mathf.Rad2Deg - look.y;
+        float pitch = Mathf.Atan2( -to.y, new Vector3( to.x, 0f, to.z ).magnitude ) * Mathf.Rad2Deg - look.x;
+        Engine.SetAxis( "Mouse X", ( ( yaw % 360f + 540f ) % 360f - 180f ) / 15f );
+        Engine.SetAxis( "Mouse Y", -( ( pitch % 360f + 540f ) % 360f - 180f ) / 15f );
+        Frames( 1 );
+        Engine.SetAxis( "Mouse X", 0f );
+        Engine.SetAxis( "Mouse Y", 0f );
+    }
+
+    protected static int Count( string tag )
+    {
+        return GameObject.FindGameObjectsWithTag( tag ).Length;
     }
 
     // Walks through the room's play collider, clears the room and walks on into the switch
