@@ -7,9 +7,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum KeyCode { None, Escape }
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum SendMessageOptions { DontRequireReceiver }
+    public enum KeyCode { Escape }
+    public enum ForceMode { Force, VelocityChange }
 
     public class HideInInspector : Attribute { }
 

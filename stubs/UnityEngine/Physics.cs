@@ -6,12 +6,12 @@ namespace UnityEngine
 {
     public class PhysicMaterial : Object { }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool isTrigger;
         public PhysicMaterial material;
 
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public abstract Bounds bounds { get; }
 
         // The body this collider moves with: the nearest rigidbody on it or above it.
         internal Rigidbody attachedRigidbody
@@ -38,18 +38,14 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            velocity += mode == ForceMode.Force ? force * (Time.fixedDeltaTime / mass)
-                : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime
-                : mode == ForceMode.Impulse ? force / mass : force;
+            velocity += mode == ForceMode.Force ? force * (Time.fixedDeltaTime / mass) : force;
         }
 
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.rotation * force, mode); }
 
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        public void AddTorque(Vector3 torque)
         {
-            angularVelocity += mode == ForceMode.Force ? torque * (Time.fixedDeltaTime / mass)
-                : mode == ForceMode.Acceleration ? torque * Time.fixedDeltaTime
-                : mode == ForceMode.Impulse ? torque / mass : torque;
+            angularVelocity += torque * (Time.fixedDeltaTime / mass);
         }
     }
 
