@@ -269,9 +269,6 @@ namespace UnityEngine
                 foreach (KeyValuePair<Object, Object> pair in map)
                     if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
                 copy.name = source.name + "(Clone)";
-                copy.transform.localPosition = source.transform.position;
-                copy.transform.localRotation = source.transform.rotation;
-                copy.transform.localScale = source.transform.lossyScale;
                 if (place != null) place(copy);
             });
             return copy;

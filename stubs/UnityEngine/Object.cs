@@ -39,12 +39,11 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            GameObject copy = (GameObject)Engine.Instantiate(original, delegate(GameObject root)
+            return Engine.Instantiate(original, delegate(GameObject root)
             {
                 root.transform.position = position;
                 root.transform.rotation = rotation;
             });
-            return copy;
         }
 
         public static void Destroy(Object obj) { Engine.Destroy(obj); }

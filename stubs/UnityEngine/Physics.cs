@@ -18,9 +18,10 @@ namespace UnityEngine
         {
             get
             {
-                for (Transform t = transform; t != null; t = t.parent)
-                    if (t.GetComponent<Rigidbody>() != null) return t.GetComponent<Rigidbody>();
-                return null;
+                Rigidbody body = null;
+                for (Transform t = transform; body == null && t != null; t = t.parent)
+                    body = t.GetComponent<Rigidbody>();
+                return body;
             }
         }
     }
@@ -58,12 +59,7 @@ namespace UnityEngine
 
         private static List<Collider> ActiveColliders()
         {
-            List<Collider> list = new List<Collider>();
-            foreach (GameObject go in Engine.objects)
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (c is Collider && !c.destroyed) list.Add((Collider)c);
-            return list;
+            return new List<Object>(Object.FindObjectsOfType(typeof(Collider))).ConvertAll(o => (Collider)o);
         }
 
         internal static void Step(float dt)
