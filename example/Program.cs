@@ -54,7 +54,13 @@ public static class Program
 
     public static string Status()
     {
-        string status = "scene " + Application.loadedLevelName + " | room " + CrossSceneValues.roomLoaded;
+        string status = "scene " + Application.loadedLevelName;
+        GameObject version = GameObject.Find( "VersionText" );
+        if( version != null )
+        {
+            status += " | version " + version.GetComponent<tk2dTextMesh>().text;
+        }
+        status += " | room " + CrossSceneValues.roomLoaded;
         GameObject hud = GameObject.Find( "HUD" );
         if( hud != null )
         {
@@ -76,6 +82,22 @@ public static class Program
         foreach( GameObject enemy in enemies )
         {
             status += " " + enemy.name + enemy.transform.position;
+        }
+        string dropped = "";
+        int droppedCount = 0;
+        foreach( DestructivePart part in UnityEngine.Object.FindObjectsOfType( typeof( DestructivePart ) ) )
+        {
+            if( part.state == DestructivePart.eState.DROPPED )
+            {
+                droppedCount++;
+                dropped += " " + part.tag + part.transform.position;
+            }
+        }
+        status += " | dropped " + droppedCount + dropped;
+        GameObject princess = GameObject.Find( "Princess" );
+        if( princess != null )
+        {
+            status += " | princess " + princess.transform.position;
         }
         if( GameObject.Find( "Debug" ) != null )
         {

@@ -54,6 +54,15 @@ public static class Scenes
 
         GameObject roomObj = Obj( "Room" + room, null, new Vector3( 0f, 0f, z + 10f ), Vector3.one );
         Box( "Floor", roomObj, new Vector3( 0f, -0.5f, 0f ), new Vector3( 10f, 1f, 20f ) );
+        Walls( roomObj, 5f, 20f );
+        // An end wall at each corridor, with a doorway the corridor's width where its door stands.
+        foreach( float end in new[] { -10f, 10f } )
+        {
+            foreach( float side in new[] { -1f, 1f } )
+            {
+                Box( "Wall", roomObj, new Vector3( side * 3.75f, 1.5f, end ), new Vector3( 3.5f, 3f, 0.5f ) );
+            }
+        }
         Trigger( "RoomPlayCollider", roomObj, new Vector3( 0f, 1f, -8f ), new Vector3( 10f, 2f, 2f ) );
         // Stands inside the down corridor.
         Trigger( "RoomSwitchCollider", roomObj, new Vector3( 0f, 1f, 15f ), new Vector3( 4f, 2f, 2f ) );
@@ -70,17 +79,27 @@ public static class Scenes
         }
     }
 
-    // Each corridor carries its own floor, a FrontDoor toward the room before it and a BackDoor
+    // Each corridor carries its own floor and side walls, a FrontDoor toward the room before it and a BackDoor
     // toward the room after it.
     private static void Corridor( string name, float z )
     {
         GameObject corridor = Obj( name, null, new Vector3( 0f, 0f, z ), Vector3.one );
         Box( "Floor", corridor, new Vector3( 0f, -0.5f, 0f ), new Vector3( 4f, 1f, 10f ) );
+        Walls( corridor, 2f, 10f );
         foreach( string doorName in new[] { "FrontDoor", "BackDoor" } )
         {
             GameObject door = Obj( doorName, corridor, new Vector3( 0f, 1.3f, doorName == "FrontDoor" ? -5f : 5f ), Vector3.one );
             Box( "Mesh", door, Vector3.zero, new Vector3( 4f, 2.6f, 0.2f ) );
             door.AddComponent<Door>();
+        }
+    }
+
+    // Two side walls, 3 m high, outside a floor of the given half width and length.
+    private static void Walls( GameObject parent, float halfWidth, float length )
+    {
+        foreach( float side in new[] { -1f, 1f } )
+        {
+            Box( "Wall", parent, new Vector3( side * ( halfWidth + 0.25f ), 1.5f, 0f ), new Vector3( 0.5f, 3f, length ) );
         }
     }
 
