@@ -60,7 +60,7 @@ public static class Scenes
         {
             foreach( float side in new[] { -1f, 1f } )
             {
-                Box( "Wall", roomObj, new Vector3( side * 3.75f, 1.5f, end ), new Vector3( 3.5f, 3f, 0.5f ) );
+                Box( "Wall", roomObj, new Vector3( side * 3.75f, 2f, end ), new Vector3( 3.5f, 4f, 0.5f ) );
             }
         }
         Trigger( "RoomPlayCollider", roomObj, new Vector3( 0f, 1f, -8f ), new Vector3( 10f, 2f, 2f ) );
@@ -79,8 +79,8 @@ public static class Scenes
         }
     }
 
-    // Each corridor carries its own floor and side walls, a FrontDoor toward the room before it and a BackDoor
-    // toward the room after it.
+    // Each corridor carries its own floor and side walls, a FrontDoor toward the room before it
+    // and a BackDoor toward the room after it.
     private static void Corridor( string name, float z )
     {
         GameObject corridor = Obj( name, null, new Vector3( 0f, 0f, z ), Vector3.one );
@@ -94,12 +94,13 @@ public static class Scenes
         }
     }
 
-    // Two side walls, 3 m high, outside a floor of the given half width and length.
+    // Two side walls beside a floor of the given half width and length, 4 m high, since a knocked
+    // block can rise above 3 m.
     private static void Walls( GameObject parent, float halfWidth, float length )
     {
         foreach( float side in new[] { -1f, 1f } )
         {
-            Box( "Wall", parent, new Vector3( side * ( halfWidth + 0.25f ), 1.5f, 0f ), new Vector3( 0.5f, 3f, length ) );
+            Box( "Wall", parent, new Vector3( side * ( halfWidth + 0.25f ), 2f, 0f ), new Vector3( 0.5f, 4f, length ) );
         }
     }
 
