@@ -55,13 +55,15 @@ public static class Scenes
         GameObject roomObj = Obj( "Room" + room, null, new Vector3( 0f, 0f, z + 10f ), Vector3.one );
         Box( "Floor", roomObj, new Vector3( 0f, -0.5f, 0f ), new Vector3( 10f, 1f, 20f ) );
         Walls( roomObj, 5f, 20f );
-        // An end wall at each corridor, with a doorway the corridor's width where its door stands.
+        // An end wall at each corridor, with a doorway the corridor's width where its door stands,
+        // closed above the door's height so that no knocked block flies over a closed door.
         foreach( float end in new[] { -10f, 10f } )
         {
             foreach( float side in new[] { -1f, 1f } )
             {
                 Box( "Wall", roomObj, new Vector3( side * 3.75f, 2f, end ), new Vector3( 3.5f, 4f, 0.5f ) );
             }
+            Box( "Wall", roomObj, new Vector3( 0f, 3.3f, end ), new Vector3( 4f, 1.4f, 0.5f ) );
         }
         Trigger( "RoomPlayCollider", roomObj, new Vector3( 0f, 1f, -8f ), new Vector3( 10f, 2f, 2f ) );
         // Stands inside the down corridor.
