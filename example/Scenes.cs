@@ -8,6 +8,8 @@ using UnityEngine;
 public static class Scenes
 {
     public const float kRoomLength = 30f;
+    // Walls stand 4 m high, since a knocked block can rise above 3 m; a door is 2.6 m high.
+    private const float kWallHeight = 4f, kDoorHeight = 2.6f;
 
     private static readonly string[][] _kEnemies =
     {
@@ -61,9 +63,9 @@ public static class Scenes
         {
             foreach( float side in new[] { -1f, 1f } )
             {
-                Box( "Wall", roomObj, new Vector3( side * 3.75f, 2f, end ), new Vector3( 3.5f, 4f, 0.5f ) );
+                Box( "Wall", roomObj, new Vector3( side * 3.75f, kWallHeight / 2f, end ), new Vector3( 3.5f, kWallHeight, 0.5f ) );
             }
-            Box( "Wall", roomObj, new Vector3( 0f, 3.3f, end ), new Vector3( 4f, 1.4f, 0.5f ) );
+            Box( "Wall", roomObj, new Vector3( 0f, ( kDoorHeight + kWallHeight ) / 2f, end ), new Vector3( 4f, kWallHeight - kDoorHeight, 0.5f ) );
         }
         Trigger( "RoomPlayCollider", roomObj, new Vector3( 0f, 1f, -8f ), new Vector3( 10f, 2f, 2f ) );
         // Stands inside the down corridor.
@@ -90,19 +92,18 @@ public static class Scenes
         Walls( corridor, 2f, 10f );
         foreach( string doorName in new[] { "FrontDoor", "BackDoor" } )
         {
-            GameObject door = Obj( doorName, corridor, new Vector3( 0f, 1.3f, doorName == "FrontDoor" ? -5f : 5f ), Vector3.one );
-            Box( "Mesh", door, Vector3.zero, new Vector3( 4f, 2.6f, 0.2f ) );
+            GameObject door = Obj( doorName, corridor, new Vector3( 0f, kDoorHeight / 2f, doorName == "FrontDoor" ? -5f : 5f ), Vector3.one );
+            Box( "Mesh", door, Vector3.zero, new Vector3( 4f, kDoorHeight, 0.2f ) );
             door.AddComponent<Door>();
         }
     }
 
-    // Two side walls beside a floor of the given half width and length, 4 m high, since a knocked
-    // block can rise above 3 m.
+    // Two side walls beside a floor of the given half width and length.
     private static void Walls( GameObject parent, float halfWidth, float length )
     {
         foreach( float side in new[] { -1f, 1f } )
         {
-            Box( "Wall", parent, new Vector3( side * ( halfWidth + 0.25f ), 2f, 0f ), new Vector3( 0.5f, 4f, length ) );
+            Box( "Wall", parent, new Vector3( side * ( halfWidth + 0.25f ), kWallHeight / 2f, 0f ), new Vector3( 0.5f, kWallHeight, length ) );
         }
     }
 
