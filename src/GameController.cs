@@ -579,7 +579,11 @@ public class GameController : MonoBehaviour
 		if( corridorDownObj != null )
 		{
 	
-			Destroy( GameObject.Find( "CorridorUp" ) );
+			GameObject corridorUpObj = GameObject.Find( "CorridorUp" );
+			// Destroy waits for the frame's end, so the scene's own corridor gives up its name now
+			// and Awake's lookup finds only this one.
+			if( corridorUpObj ){ corridorUpObj.name = "CorridorUpOld"; }
+			Destroy( corridorUpObj );
 			corridorDownObj.name = "CorridorUp";
 		}
 		if( nextRoomFakeFloorPlaneObj != null )

@@ -29,6 +29,7 @@ public class HUDController : MonoBehaviour
     protected GameObject _pauseTextObj;
     protected GoTween _hurtOverlayTween;
     protected TimeSpan _lastTimespan;
+    private TimeSpan _lastBestTimespan;
     private float _instructionsStartAlpha;
 
     private bool _areInstructionsDisplayed;
@@ -82,11 +83,11 @@ public class HUDController : MonoBehaviour
     public void SetLevelTimeDisplay( float seconds )
     {
         // Capped at 5999.99 s (99 minutes 59.99 seconds) so minutes never need more than two
-        // digits. Example: 75.5 s gives "1:15" and 500 milliseconds.
+        // digits. Example: 75.5 s gives "1:15" and ":50" hundredths.
         var timeSpan = TimeSpan.FromSeconds( Mathf.Min( 5999.9900f, seconds ) );
 
         var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, (int)timeSpan.Seconds);
-        var millisecondString = string.Format(":{0:00}", timeSpan.Milliseconds);
+        var millisecondString = string.Format(":{0:00}", timeSpan.Milliseconds / 10);
 
         // The milliseconds label moves right by one digit width only on the update that crosses
         // ten minutes, so repeated calls don't keep moving it.
@@ -117,11 +118,10 @@ public class HUDController : MonoBehaviour
         var timeSpan = TimeSpan.FromSeconds( Mathf.Min( 5999.9900f, seconds ) );
 
         var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, (int)timeSpan.Seconds);
-        var millisecondString = string.Format(":{0:00}", timeSpan.Milliseconds);
+        var millisecondString = string.Format(":{0:00}", timeSpan.Milliseconds / 10);
 
-        // There is no previous-value check here, so each call over ten minutes moves the label by
-        // another digit width.
-        if( timeSpan.TotalMinutes > 10f )
+        // As with the level time, only the call that crosses ten minutes moves the label.
+        if( timeSpan.TotalMinutes > 10f && _lastBestTimespan.TotalMinutes < 10f )
         {
             _bestTimeMillisecondsMesh.transform.position += new Vector3( _kDigetWidth, 0f, 0f );
         }
@@ -131,6 +131,8 @@ public class HUDController : MonoBehaviour
 
         _bestTimeMesh.Commit();
         _bestTimeMillisecondsMesh.Commit();
+
+        _lastBestTimespan = timeSpan;
     }
 
     public void SetHealthDisplay( int health )

@@ -52,7 +52,7 @@ public class HeroController : MonoBehaviour
 
     private void Update()
     {
-        if( Input.GetMouseButton( 0 ) )
+        if( Input.GetMouseButton( 0 ) && !_isDead )
         {
             _currentGun.TryFire();
         }

@@ -97,12 +97,13 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
-    public void AtZeroHealthTheCameraFallsToTheDeadPoseAndTheHeroNoLongerMovesLooksOrTakesHits()
+    public void AtZeroHealthTheCameraFallsToTheDeadPoseAndTheHeroNoLongerMovesLooksFiresOrTakesHits()
     {
         EnterRoom1();
         HeroController hero = Hero.GetComponent<HeroController>();
-        int deaths = 0;
+        int deaths = 0, shots = 0;
         hero.DiedEvent += delegate( float health, float damage ) { deaths++; };
+        hero.FireEvent += delegate { shots++; };
         Hit( Hero, 30f );
         Hit( Hero, 80f );
         Assert.Equal( 0f, hero.healthPoints );
@@ -115,7 +116,9 @@ public class EnemyTests : GameTest
         Engine.SetAxis( "Vertical", 1f );
         Engine.SetAxis( "Mouse X", 1f );
         Engine.SetAxis( "Mouse Y", 1f );
+        Engine.SetMouseButton( 0, true );
         Frames( 10 );
+        Assert.Equal( 0, shots );
         Assert.True( Vector3.Distance( position, Hero.transform.position ) < 0.01f );
         Assert.True( Vector3.Distance( look, camera.rotation.eulerAngles ) < 0.01f );
 

@@ -20,7 +20,7 @@ public class RoomTests : GameTest
         Assert.Equal( "100%", Text( "HUD/HudLabels/HealthText" ) );
         Assert.Equal( "0:00 :00", Text( "HUD/HudLabels/TimeText" ) + " " + Text( "HUD/HudLabels/TimeMillisecondsText" ) );
         Assert.True( Find( "HUD/HudLabels/BestTimeTitle" ).GetComponent<MeshRenderer>().enabled );
-        Assert.Equal( "1:15 :500", Text( "HUD/HudLabels/BestTimeText" ) + " " + Text( "HUD/HudLabels/BestTimeMillisecondsText" ) );
+        Assert.Equal( "1:15 :50", Text( "HUD/HudLabels/BestTimeText" ) + " " + Text( "HUD/HudLabels/BestTimeMillisecondsText" ) );
 
         tk2dSprite instructions = Find( "HUD/PlayerInstructions" ).GetComponent<tk2dSprite>();
         Assert.Equal( 1f, instructions.color.a );
@@ -132,7 +132,7 @@ public class RoomTests : GameTest
         Assert.False( Find( "HUD/HudLabels" ).gameObject.activeInHierarchy );
         Transform gameOver = ( (Component)Object.FindObjectsOfType( typeof( HUDGameOverController ) )[0] ).transform;
         System.TimeSpan time = System.TimeSpan.FromSeconds( runTime );
-        Assert.Equal( string.Format( "{0:0}:{1:00} :{2:00}", (int)time.TotalMinutes, time.Seconds, time.Milliseconds ),
+        Assert.Equal( string.Format( "{0:0}:{1:00} :{2:00}", (int)time.TotalMinutes, time.Seconds, time.Milliseconds / 10 ),
             gameOver.Find( "TimeText" ).GetComponent<tk2dTextMesh>().text + " " + gameOver.Find( "TimeMillisecondsText" ).GetComponent<tk2dTextMesh>().text );
         Assert.True( gameOver.Find( "NewBestTimeTitle" ).GetComponent<MeshRenderer>().enabled );
         Assert.Equal( runTime, PlayerPrefs.GetFloat( "BestTime" ) );
