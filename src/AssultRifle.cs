@@ -4,7 +4,7 @@ using System.Collections;
 public class AssultRifle : GunBase
 {
 	private const float kFlashLightIntensityMax = 8.0f;
-	private float kFlashLightIntensityMin           ;
+	private float kFlashLightIntensityMin;
 
 	private ParticleSystem _flashParticleSystem;
 	private Light _flashLight;

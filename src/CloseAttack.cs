@@ -19,7 +19,7 @@ public class CloseAttack : MonoBehaviour
 	
 	void Awake()
 	{
-		_colliderList = GetComponent<ColliderList>() as ColliderList;
+		_colliderList = GetComponent<ColliderList>();
 	}
 
 	void Update()

@@ -127,7 +127,7 @@ public class DestructiveParent : MonoBehaviour
 			if (reconstructorObj == null)
 				return;
 			
-			EnemyReconstructor reconstructor = reconstructorObj.GetComponent<EnemyReconstructor>() as EnemyReconstructor;
+			EnemyReconstructor reconstructor = reconstructorObj.GetComponent<EnemyReconstructor>();
 			if (reconstructor == null)
 				return;
 			
@@ -140,7 +140,7 @@ public class DestructiveParent : MonoBehaviour
 
 		// Copies the enemy's respawn settings, so values set after this point do not reach it.
 		GameObject obj = Instantiate(Resources.Load("Enemies/"+"EnemyReconstructor")) as GameObject;
-		EnemyReconstructor newReconstructor = obj.GetComponent<EnemyReconstructor>() as EnemyReconstructor;
+		EnemyReconstructor newReconstructor = obj.GetComponent<EnemyReconstructor>();
 		newReconstructor.blockTag = gameObject.tag;
 		newReconstructor.enemyResourcePath = cloneResource;
 		newReconstructor.blocksMergeSpeed = blocksMergeSpeed;

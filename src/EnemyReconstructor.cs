@@ -238,12 +238,7 @@ public class EnemyReconstructor : MonoBehaviour
 
 	private int GetNumberOfActiveEnemies()
 	{
-		int activeCount = 0;
-		GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
-
-		activeCount = enemies.Length;
-
-		return activeCount;
+		return GameObject.FindGameObjectsWithTag("Enemy").Length;
 	}
 
 	private void RespawnEnemy()

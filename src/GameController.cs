@@ -41,7 +41,7 @@ public class GameController : MonoBehaviour
 		// "Room_3" with the first 5 chars removed gives 3. If the parse fails, it stays 0.
 		if( CrossSceneValues.roomLoaded == 0  )
 		{
-			System.Int32.TryParse( Application.loadedLevelName.Remove( 0, 5 ), out CrossSceneValues.roomLoaded );
+			int.TryParse( Application.loadedLevelName.Remove( 0, 5 ), out CrossSceneValues.roomLoaded );
 		}
 
 		// Room 1 leaves the timer stopped until the player walks into the room.

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using static Managers;
-
 public class GhostEnemy : EnemyAI 
 {
 	// ====================

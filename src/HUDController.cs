@@ -86,7 +86,7 @@ public class HUDController : MonoBehaviour
         // digits. Example: 75.5 s gives "1:15" and ":50" hundredths.
         var timeSpan = TimeSpan.FromSeconds( Mathf.Min( 5999.9900f, seconds ) );
 
-        var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, (int)timeSpan.Seconds);
+        var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, timeSpan.Seconds);
         var millisecondString = string.Format(":{0:00}", timeSpan.Milliseconds / 10);
 
         // The milliseconds label moves right by one digit width only on the update that crosses
@@ -117,7 +117,7 @@ public class HUDController : MonoBehaviour
 
         var timeSpan = TimeSpan.FromSeconds( Mathf.Min( 5999.9900f, seconds ) );
 
-        var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, (int)timeSpan.Seconds);
+        var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, timeSpan.Seconds);
         var millisecondString = string.Format(":{0:00}", timeSpan.Milliseconds / 10);
 
         // As with the level time, only the call that crosses ten minutes moves the label.

@@ -70,7 +70,7 @@ public class HUDGameOverController : MonoBehaviour
     {
         var timeSpan = TimeSpan.FromSeconds( Mathf.Min( 5999.9900f, seconds ) );
 
-        var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, (int)timeSpan.Seconds);
+        var minuteString  = string.Format("{0:0}:{1:00}", (int)timeSpan.TotalMinutes, timeSpan.Seconds);
         var millisecondString = string.Format(":{0:00}", timeSpan.Milliseconds / 10);
 
         // This moves only when crossing ten minutes, so repeated calls don't add up.

@@ -9,7 +9,7 @@ public class NonDestructivePart : DestructivePart
 
 	public override void Explode( float angle, bool isPSeffect = true )
 	{
-		base.rigidbody.drag = _drag;
+		rigidbody.drag = _drag;
 
 		// Spread of ±π/4 (±45°) around the hit angle.
 		float enemyDeathForceRange = Mathf.PI * 0.25f;
@@ -21,6 +21,6 @@ public class NonDestructivePart : DestructivePart
 		float yForce = Random.Range( 3f, 7f );
 		Vector3 impactForceVector = new Vector3( xForce, yForce, zForce );
 		// VelocityChange ignores mass, so heavy and light parts fly at the same speed.
-		base.rigidbody.AddForce( impactForceVector, ForceMode.VelocityChange );
+		rigidbody.AddForce( impactForceVector, ForceMode.VelocityChange );
 	}
 }

@@ -4,7 +4,7 @@ using System.Collections;
 public class Shotgun : GunBase 
 {
 	private const float kFlashLightIntensityMax = 8.0f;
-	private float kFlashLightIntensityMin               ;
+	private float kFlashLightIntensityMin;
 	
 	private ParticleSystem _burstParticleSystem;
 	private ParticleSystem _flashParticleSystem;
