@@ -51,7 +51,7 @@ public class GameController : MonoBehaviour
 		}
 
 		// Reaching room 6 stops the timer in Update.
-		if ( CrossSceneValues.roomLoaded == 6 ) 
+		if ( CrossSceneValues.roomLoaded == CrossSceneValues.roomCount ) 
 		{
 			CrossSceneValues.gameComplete = true;
 		}
@@ -347,7 +347,7 @@ public class GameController : MonoBehaviour
 			if( _roomCompleteSFXClip ){ Managers.AudioManager.PlaySFX( _roomCompleteSFXClip, false, AudioDefs.kSFXRoomCompleteVol ); }
 		}
 		
-		if( CrossSceneValues.roomLoaded >= 6 )
+		if( CrossSceneValues.roomLoaded >= CrossSceneValues.roomCount )
 		{
 			GameWon();
 		}
@@ -460,7 +460,7 @@ public class GameController : MonoBehaviour
 		PreLoadSetup();
 		// After the last room, values are reset and the room is reloaded with a normal,
 		// non-additive load.
-		if( CrossSceneValues.roomLoaded >= 6 )
+		if( CrossSceneValues.roomLoaded >= CrossSceneValues.roomCount )
 		{
 			CrossSceneValues.ResetAllValues();
 			Application.LoadLevel( "Room_" + CrossSceneValues.roomLoaded );

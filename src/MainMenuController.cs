@@ -20,7 +20,7 @@ public class MainMenuController : MonoBehaviour
     {
         if( _versionTextMesh )
         {
-            _versionTextMesh.text = @"v0.1";
+            _versionTextMesh.text = CrossSceneValues.kVersionString;
         }
     }
 
