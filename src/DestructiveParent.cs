@@ -101,9 +101,9 @@ public class DestructiveParent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Despite the name, returns the percent dropped, e.g. 5 of 8 gives 62.5.
+	/// Returns the percent of parts dropped, e.g. 5 of 8 gives 62.5.
 	/// </summary>
-	public float GetPercentLeft()
+	public float GetPercentDropped()
 	{
 		return (float)_numDroppedParts / (float)_totalPartsPerEnemy * 100f;
 	}

@@ -166,9 +166,9 @@ public class EnemyAI : MonoBehaviour
 		rigidbody.AddRelativeForce(Vector3.forward * _moveSpeed, ForceMode.VelocityChange);	
 	}
 
-	public float GetPercentLeft()
+	public float GetPercentDropped()
 	{
-		return _destructiveParent.GetPercentLeft();
+		return _destructiveParent.GetPercentDropped();
 	}
 
 	private void Die(float angle)

@@ -295,7 +295,7 @@ public class GameController : MonoBehaviour
 			_corridorUpBackDoor.OpenDoor();
 		}
 
-		_hudController.HideAllLabels( true );
+		_hudController.ShowAllLabels( true );
 
 		// Shown once per run, because the flag lives in CrossSceneValues.
 		if( CrossSceneValues.instructionsShown == false )
@@ -356,7 +356,7 @@ public class GameController : MonoBehaviour
 	
 	private void GameWon()
 	{
-		_hudController.HideAllLabels( false );
+		_hudController.ShowAllLabels( false );
 
 		GameObject hudGameOver = Instantiate( Resources.Load( "HUDGameOver" ) ) as GameObject;
 		_hudGameOverController = hudGameOver.GetComponent<HUDGameOverController>();

@@ -240,10 +240,7 @@ public class HUDController : MonoBehaviour
         return _areInstructionsDisplayed;
     }
 
-    /// <summary>
-    /// Passing true activates the labels and false hides them.
-    /// </summary>
-    public void HideAllLabels( bool isShow )
+    public void ShowAllLabels( bool isShow )
     {
         _hudLabels.SetActive( isShow );
     }

@@ -43,9 +43,9 @@ public class HUDGameOverController : MonoBehaviour
     {
         if( _princessEnemy != null )
         {
-            // Percent saved is 100 minus the truncated percent left. Example: 37.8 left becomes
-            // 37, giving 63.
-            SetCongratulationsDescription( 100 -  (int)_princessEnemy.GetPercentLeft() );
+            // Percent saved is 100 minus the truncated percent dropped. Example: 37.8 dropped
+            // becomes 37, giving 63.
+            SetCongratulationsDescription( 100 -  (int)_princessEnemy.GetPercentDropped() );
         }
         else
         {
