@@ -154,9 +154,9 @@ public class EnemyAI : MonoBehaviour
 	{
 		// The torque grows with the angle off target and turns toward the target about the cross
 		// axis.
-		Vector3 down = targetTrans.position - transform.position;
-		float angle = Vector3.Angle(transform.forward, down);	
-		Vector3 cross = Vector3.Cross(transform.forward, down);
+		Vector3 toTarget = targetTrans.position - transform.position;
+		float angle = Vector3.Angle(transform.forward, toTarget);	
+		Vector3 cross = Vector3.Cross(transform.forward, toTarget);
 		rigidbody.AddTorque(cross * angle * _rotateSpeed);
 	}
 	

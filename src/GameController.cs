@@ -141,19 +141,19 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	private void CreateHero()
 	{
-		GameObject heroOld = GameObject.Find( "Hero" );
-		GameObject heroNew = GameObject.Find( "HeroOld" );
+		GameObject hero = GameObject.Find( "Hero" );
+		GameObject heroOld = GameObject.Find( "HeroOld" );
 
-		if( heroNew != null )
+		if( heroOld != null )
 		{
-			heroNew.name = "Hero";
+			heroOld.name = "Hero";
 			// Destroy takes effect at the end of the frame, so the name is changed first to keep
 			// later lookups of "Hero" finding the kept object.
-			Destroy( heroOld );
-			heroOld = heroNew;
+			Destroy( hero );
+			hero = heroOld;
 		}
 
-		_hero = heroOld.GetComponent<HeroController>();
+		_hero = hero.GetComponent<HeroController>();
 		_hero.FireEvent += HeroFireHandler;
 		_hero.DamageTakenEvent += HeroTakenDamageHandler; 
 		_hero.DiedEvent += HeroDied; 
