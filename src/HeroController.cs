@@ -22,7 +22,7 @@ public class HeroController : MonoBehaviour
     private bool _isDead;
 
     private Vector3 _HeroDeadCameraPosition = new Vector3( -1f, -0.6f, 0f );
-    private Vector3 _HeroDeadRotationPositionOffset = new Vector3( 0f, 0f, 45f );
+    private Vector3 _HeroDeadCameraRotationOffset = new Vector3( 0f, 0f, 45f );
 
     private void Awake()
     {
@@ -156,7 +156,7 @@ public class HeroController : MonoBehaviour
         _mouseLookX.enabled = false;
         _mouseLookY.enabled = false;
 
-        SetHeroCameraToDead( _HeroDeadCameraPosition, _HeroDeadRotationPositionOffset );
+        SetHeroCameraToDead( _HeroDeadCameraPosition, _HeroDeadCameraRotationOffset );
     }
 
     public void SetHeroCameraToDead( Vector3 newPos, Vector3 rotOffset )
